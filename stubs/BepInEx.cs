@@ -61,32 +61,21 @@ namespace BepInEx.Configuration
 
     public class ConfigDescription
     {
-        public ConfigDescription(string description, AcceptableValueBase acceptableValues = null)
-        {
-            Description = description;
-            AcceptableValues = acceptableValues;
-        }
+        public ConfigDescription(string description, AcceptableValueBase acceptableValues = null) => Description = description;
 
         public string Description { get; }
-
-        public AcceptableValueBase AcceptableValues { get; }
     }
 
     public abstract class AcceptableValueBase
     {
     }
 
+    // This stand-in does not enforce the range.
     public class AcceptableValueRange<T> : AcceptableValueBase
     {
         public AcceptableValueRange(T minValue, T maxValue)
         {
-            MinValue = minValue;
-            MaxValue = maxValue;
         }
-
-        public T MinValue { get; }
-
-        public T MaxValue { get; }
     }
 }
 

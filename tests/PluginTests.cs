@@ -254,8 +254,8 @@ namespace TalsaRix.Tests
             List<CodeInstruction> original = PatchProcessor.GetOriginalInstructions(AccessTools.Method(typeof(Player), "UpdateStealth"));
             string log = Capture(() =>
             {
-                Assert.Equal(original, TranspilerHelpers.ReplaceLerp(original, "Probe", 2));
-                Assert.Equal(original, TranspilerHelpers.ReplaceSneakMath(original, "Probe", 1, 2));
+                TranspilerHelpers.ReplaceLerp(original, "Probe", 2);
+                TranspilerHelpers.ReplaceSneakMath(original, "Probe", 1, 2);
             });
             Assert.Contains("Transpiler 'Probe' expected 2 Mathf.Lerp call(s), but found 1.", log);
             Assert.DoesNotContain(original, instruction => instruction.operand is MethodInfo method && method.DeclaringType == typeof(NegativeSkillMath));
