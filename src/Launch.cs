@@ -10,10 +10,9 @@ using UnityEngine;
 namespace TalsaRix
 {
     /// <summary>
-    /// The attribute repeats the GUID, name and version constants below; keep both in step, since
-    /// the same GUID names the Harmony instance and the sync registration.
+    /// The same GUID names the plugin, the Harmony instance and the sync registration.
     /// </summary>
-    [BepInPlugin("brivovel.beldevio.TalsaRix", "TalsaRix", "0.1.2")]
+    [BepInPlugin(PluginGuid, PluginName, PluginVersion)]
     public sealed class Launch : BaseUnityPlugin
     {
         public const string PluginGuid = "brivovel.beldevio.TalsaRix";
