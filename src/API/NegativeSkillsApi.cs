@@ -6,11 +6,10 @@ namespace TalsaRix.API
     public static class NegativeSkillsApi
     {
         /// <summary>
-        /// These must stay equal to the limits in NegativeSkillMath, because the setters clamp
-        /// through it.
+        /// These are the limits in NegativeSkillMath, which the setters clamp through.
         /// </summary>
-        public const float MinimumLevel = -100.0f;
-        public const float MaximumLevel = 100.0f;
+        public const float MinimumLevel = NegativeSkillMath.MinimumSkillLevel;
+        public const float MaximumLevel = NegativeSkillMath.MaximumSkillLevel;
 
         /// <summary>
         /// A null player or unknown skill returns 0, which looks the same as a real level of 0.

@@ -24,7 +24,7 @@ internal static class NegativeSkillMath
             return Mathf.Clamp01(effectiveLevel / MaximumSkillLevel);
         }
 
-        var multiplier = Launch.Settings == null ? 1.0f : Launch.Settings!.NegativeEffectMultiplier.Value;
+        var multiplier = Launch.Settings == null ? 1.0f : Launch.Settings.NegativeEffectMultiplier.Value;
         return Mathf.Clamp(effectiveLevel / MaximumSkillLevel * multiplier, -1.0f, 0.0f);
     }
 

@@ -28,7 +28,7 @@ namespace TalsaRix.Patches
             float level = __instance.GetSkillLevel(skillType);
             // Non-negative skills keep the original vanilla semantics. Only
             // negative skills receive the signed 100-point extension.
-            __result = level >= 0f ? Mathf.Clamp01(level / 100f) : NegativeSkillMath.ToSignedFactor(level);
+            __result = level >= 0f ? Mathf.Clamp01(level / NegativeSkillMath.MaximumSkillLevel) : NegativeSkillMath.ToSignedFactor(level);
             return false;
         }
     }
