@@ -31,20 +31,20 @@ namespace TalsaRix.Config
             Diagnostics = plugin.LocalConfig("4 - Diagnostics", "Diagnostics", false, new ConfigDescription("Logs detailed per-skill negative-skill patch diagnostics on this machine. This setting is intentionally local and is not synchronized."));
         }
 
-        internal readonly BepInEx.Configuration.ConfigEntry<bool> LockConfiguration;
-        internal readonly BepInEx.Configuration.ConfigEntry<bool> Enabled;
-        internal readonly BepInEx.Configuration.ConfigEntry<float> NegativeEffectMultiplier;
+        internal readonly ConfigEntry<bool> LockConfiguration;
+        internal readonly ConfigEntry<bool> Enabled;
+        internal readonly ConfigEntry<float> NegativeEffectMultiplier;
 
-        internal readonly BepInEx.Configuration.ConfigEntry<bool> DeathCanCrossZero;
-        internal readonly BepInEx.Configuration.ConfigEntry<float> DeathZeroCrossingBand;
-        internal readonly BepInEx.Configuration.ConfigEntry<float> MinimumNegativeDeathLoss;
-        internal readonly BepInEx.Configuration.ConfigEntry<bool> PreventNegativeSkillCapCredit;
+        internal readonly ConfigEntry<bool> DeathCanCrossZero;
+        internal readonly ConfigEntry<float> DeathZeroCrossingBand;
+        internal readonly ConfigEntry<float> MinimumNegativeDeathLoss;
+        internal readonly ConfigEntry<bool> PreventNegativeSkillCapCredit;
 
-        internal readonly BepInEx.Configuration.ConfigEntry<float> MinimumHarvestRadiusMultiplier;
-        internal readonly BepInEx.Configuration.ConfigEntry<float> MinimumFishingPerformanceMultiplier;
-        internal readonly BepInEx.Configuration.ConfigEntry<float> MinimumBloodMagicSummonMultiplier;
-        internal readonly BepInEx.Configuration.ConfigEntry<float> MinimumBloodMagicShieldMultiplier;
+        internal readonly ConfigEntry<float> MinimumHarvestRadiusMultiplier;
+        internal readonly ConfigEntry<float> MinimumFishingPerformanceMultiplier;
+        internal readonly ConfigEntry<float> MinimumBloodMagicSummonMultiplier;
+        internal readonly ConfigEntry<float> MinimumBloodMagicShieldMultiplier;
 
-        internal readonly BepInEx.Configuration.ConfigEntry<bool> Diagnostics;
+        internal readonly ConfigEntry<bool> Diagnostics;
     }
 }
